@@ -43,7 +43,7 @@ class CanApiCE {
 	public const uint PARAM_DUALFILTER = 0x04;
 	public const uint PARAM_FREQUENCY  = 0x05;
 	public const uint PARAM_ONRCV_EVENT= 0x06;
-	public const uint PARAM_USE_TICK   = 0x06;
+	public const uint PARAM_USE_TICK   = 0x07;
 	public const uint MAX_VALUE_SIZE   = 128;
 
 	public const ushort MSGTYPE_STANDARD = 0x00;		// Standard message
@@ -643,14 +643,22 @@ public class Form1 : System.Windows.Forms.Form {
 
 			uint   val;
 			// A trailing 'h' marks hex, so "7FFh" gives 0x7FF and "2047" gives the same value.
-			// Input must be non-empty, and Convert throws FormatException on non-numeric text.
-			if(s[s.Length-1] == 'h')
+			// Empty or non-numeric text is shown as ILLPARAMVAL, and nothing is sent.
+			try
 			{
-				s = s.Substring(0, s.Length-1);
-				val = Convert.ToUInt32(s, 16);
+				if(s[s.Length-1] == 'h')
+				{
+					s = s.Substring(0, s.Length-1);
+					val = Convert.ToUInt32(s, 16);
+				}
+				else
+					val = Convert.ToUInt32(s);
 			}
-			else
-				val = Convert.ToUInt32(s);
+			catch(Exception)
+			{
+				tbSetParam.Text = ErrorToText(CanApiCE.ERR_ILLPARAMVAL);
+				return;
+			}
 
 			uint err = CanApiCE.SetParam(param, ref val, 0);
 

@@ -20,6 +20,7 @@
 #define PARAM_LISTENONLY  0x03
 #define PARAM_DUALFILTER  0x04
 #define PARAM_ONRCV_EVENT 0x06
+#define PARAM_USE_TICK    0x07
 
 #define QUEUE_SIZE 16
 
@@ -36,7 +37,7 @@ static int on_bus;
 static char device_name[128];
 static TCANMsg queue[QUEUE_SIZE];
 static int queued;
-static uint32_t params[PARAM_ONRCV_EVENT + 1];
+static uint32_t params[PARAM_USE_TICK + 1];
 static char event_name[128];
 
 /* ERR_OK when the device is open and the controller on the bus. */
@@ -126,11 +127,13 @@ uint32_t CAN_SetParam(uint32_t param, const void *value, uint32_t size)
 {
 	if(!device_open)
 		return ERR_NOVXD;
-	if(param < PARAM_ACCCODE || param > PARAM_ONRCV_EVENT)
+	if(param < PARAM_ACCCODE || param > PARAM_USE_TICK)
 		return ERR_ILLPARAMTYPE;
-	if(size != 0)
+	if(param == PARAM_ONRCV_EVENT)
 	{
-		/* A name of size characters, such as the RcvEvent name. */
+		/* The RcvEvent name, of size characters; a number has size 0. */
+		if(size == 0)
+			return ERR_ILLPARAMVAL;
 		if(size >= sizeof(event_name))
 			size = sizeof(event_name) - 1;
 		memcpy(event_name, value, size);
@@ -150,7 +153,7 @@ uint32_t CAN_GetParam(uint32_t param, uint32_t *value, uint32_t size)
 {
 	if(!device_open)
 		return ERR_NOVXD;
-	if(param < PARAM_ACCCODE || param > PARAM_ONRCV_EVENT)
+	if(param < PARAM_ACCCODE || param > PARAM_USE_TICK)
 		return ERR_ILLPARAMTYPE;
 	*value = params[param];
 	return ERR_OK;

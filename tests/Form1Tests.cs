@@ -146,6 +146,13 @@ public class Form1Tests : IDisposable
 
 		SetParam(4, "CanRcvEvent");
 		Assert.Equal("CanRcvEvent", Text("tbSetParam"));
+		SetParam(5, "1");
+		Assert.Equal("1", Text("tbSetParam"));
+
+		SetParam(0, "");
+		Assert.Equal("ILLPARAMVAL", Text("tbSetParam"));
+		SetParam(0, "7FFx");
+		Assert.Equal("ILLPARAMVAL", Text("tbSetParam"));
 	}
 
 	[Fact]
